@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Solo.Renderer.Toolbox
+{
+    /// <summary>
+    /// Runs queued async jobs on at most ProcessorCount background workers that all drain one
+    /// shared queue.
+    /// </summary>
+    public sealed class ParallelTaskWorker
+    {
+        private readonly ConcurrentQueue<Func<Task>> _queue = new ConcurrentQueue<Func<Task>>();
+        private readonly Worker[]                    _workers;
+
+        public ParallelTaskWorker(int count)
+        {
+            // Zero or negative counts are rejected, and counts above the processor count are
+            // clamped; with 16 cores, a request for 32 gives 16 workers.
+            if (count <= 0)
+            {
+                throw new ArgumentException(nameof(count));
+            }
+            if (count > Environment.ProcessorCount)
+            {
+                count = Environment.ProcessorCount;
+            }
+            _workers = new Worker[count];
+            for (var i = 0; i < count; i++)
+            {
+                _workers[i] = new Worker(_queue);
+            }
+        }
+
+        /// <summary>
+        /// True once the backlog is at least one job per worker, for example 4 queued jobs with 4
+        /// workers.
+        /// </summary>
+        public bool Busy => _queue.Count >= _workers.Length;
+        public int Count => _queue.Count;
+
+        public Task<T> Run<T>(Func<Task<T>> taskFactory, CancellationToken ct)
+        {
+            // Continuations run asynchronously so that a caller awaiting the result does not run
+            // inline on the worker loop and hold up the next job.
+            var tcs = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            async Task Run()
+            {
+                try
+                {
+                    // A token cancelled before the job is dequeued stops the factory from running,
+                    // and the result becomes canceled.
+                    ct.ThrowIfCancellationRequested();
+                    var res = await taskFactory.Invoke().ConfigureAwait(false);
+                    tcs.SetResult(res);
+                }
+                catch (TaskCanceledException)
+                {
+                    tcs.SetCanceled();
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
+                }
+            }
+            // The wrapper never throws, so one failing job cannot end a worker's drain loop.
+            Enqueue(Run);
+            return tcs.Task;
+        }
+
+        /// <summary>
+        /// This is the non-generic form. The bool result exists only to complete the
+        /// TaskCompletionSource.
+        /// </summary>
+        public Task Run(Func<Task> taskFactory, CancellationToken ct)
+        {
+            var tcs = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            async Task Run()
+            {
+                try
+                {
+                    ct.ThrowIfCancellationRequested();
+                    await taskFactory.Invoke().ConfigureAwait(false);
+                    tcs.SetResult(true);
+                }
+                catch (TaskCanceledException)
+                {
+                    tcs.SetCanceled();
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
+                }
+            }
+            Enqueue(Run);
+            return tcs.Task;
+        }
+
+        /// <summary>
+        /// The job is queued before any worker is woken, so a worker that starts will find it.
+        /// Waking stops at the first worker that reports it can start.
+        /// </summary>
+        private void Enqueue(Func<Task> getTask)
+        {
+            _queue.Enqueue(getTask);
+            foreach (var worker in _workers)
+            {
+                if (worker.TryStart())
+                {
+                    break;
+                }
+            }
+        }
+
+        private class Worker
+        {
+            private readonly ConcurrentQueue<Func<Task>> _queue;
+            /// <summary>
+            /// This is 1 while the worker drains the queue and 0 while it is idle. It is changed
+            /// only through Interlocked.
+            /// </summary>
+            private          int                         _processing;
+
+            public Worker(ConcurrentQueue<Func<Task>> queue)
+            {
+                _queue = queue;
+            }
+
+            public bool TryStart()
+            {
+                // This is a read only. The actual claim is made inside DoWork, so two callers can
+                // both pass this check, and the loop there resolves the race.
+                if (Interlocked.CompareExchange(ref _processing, 0, 0) == 0)
+                {
+                    DoWork();
+                    return true;
+                }
+                return false;
+            }
+
+            private void DoWork()
+            {
+                Task.Factory.StartNew(async () =>
+                {
+                    // The queue is checked again after releasing the flag, so a job queued just as
+                    // draining finished still gets picked up.
+                    while (!_queue.IsEmpty)
+                    {
+                        // If another start of this same worker already holds the flag, this loop
+                        // exits and leaves the work to it.
+                        if (Interlocked.CompareExchange(ref _processing, 1, 0) == 1)
+                        {
+                            return;
+                        }
+                        while (_queue.TryDequeue(out var task))
+                        {
+                            await task().ConfigureAwait(false);
+                        }
+                        // The flag is released before the emptiness check repeats, which lets a
+                        // later TryStart start a new loop.
+                        Interlocked.Exchange(ref _processing, 0);
+                    }
+                }, TaskCreationOptions.RunContinuationsAsynchronously);
+            }
+        }
+    }
+}
