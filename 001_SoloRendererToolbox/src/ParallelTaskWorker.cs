@@ -55,7 +55,7 @@ namespace Solo.Renderer.Toolbox
                     var res = await taskFactory.Invoke().ConfigureAwait(false);
                     tcs.SetResult(res);
                 }
-                catch (TaskCanceledException)
+                catch (OperationCanceledException)
                 {
                     tcs.SetCanceled();
                 }
@@ -84,7 +84,7 @@ namespace Solo.Renderer.Toolbox
                     await taskFactory.Invoke().ConfigureAwait(false);
                     tcs.SetResult(true);
                 }
-                catch (TaskCanceledException)
+                catch (OperationCanceledException)
                 {
                     tcs.SetCanceled();
                 }

@@ -1,0 +1,7 @@
+namespace Solo.Renderer.Models
+{
+    public enum PageSetup
+    {
+        A4
+    }
+}
