@@ -129,9 +129,8 @@ namespace Solo.Renderer.Toolbox
 
             public bool TryStart()
             {
-                // This is a read only. The actual claim is made inside DoWork, so two callers can
-                // both pass this check, and the loop there resolves the race.
-                if (Interlocked.CompareExchange(ref _processing, 0, 0) == 0)
+                // The flag is claimed here, so the next job queued moves on to another idle worker.
+                if (Interlocked.CompareExchange(ref _processing, 1, 0) == 0)
                 {
                     DoWork();
                     return true;
@@ -143,24 +142,20 @@ namespace Solo.Renderer.Toolbox
             {
                 Task.Factory.StartNew(async () =>
                 {
-                    // The queue is checked again after releasing the flag, so a job queued just as
-                    // draining finished still gets picked up.
-                    while (!_queue.IsEmpty)
+                    // The flag is held from TryStart. The queue is checked again after releasing
+                    // it, so a job queued just as draining finished still gets picked up.
+                    do
                     {
-                        // If another start of this same worker already holds the flag, this loop
-                        // exits and leaves the work to it.
-                        if (Interlocked.CompareExchange(ref _processing, 1, 0) == 1)
-                        {
-                            return;
-                        }
                         while (_queue.TryDequeue(out var task))
                         {
                             await task().ConfigureAwait(false);
                         }
                         // The flag is released before the emptiness check repeats, which lets a
-                        // later TryStart start a new loop.
+                        // later TryStart start a new loop; if one already has, this loop exits and
+                        // leaves the work to it.
                         Interlocked.Exchange(ref _processing, 0);
                     }
+                    while (!_queue.IsEmpty && Interlocked.CompareExchange(ref _processing, 1, 0) == 0);
                 }, TaskCreationOptions.RunContinuationsAsynchronously);
             }
         }

@@ -21,6 +21,26 @@ namespace Solo.Renderer.Tests
         }
 
         [Fact]
+        public async Task Run_JobsQueuedTogether_RunOnSeparateWorkers()
+        {
+            var worker = new ParallelTaskWorker(2);
+            var bothStarted = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            var started = 0;
+
+            async Task<bool> Job()
+            {
+                if (Interlocked.Increment(ref started) == 2)
+                {
+                    bothStarted.SetResult();
+                }
+                await Task.WhenAny(bothStarted.Task, Task.Delay(TimeSpan.FromSeconds(5)));
+                return bothStarted.Task.IsCompleted;
+            }
+
+            Assert.Equal(new[] { true, true }, await Task.WhenAll(worker.Run(Job, CancellationToken.None), worker.Run(Job, CancellationToken.None)));
+        }
+
+        [Fact]
         public async Task Run_FailingJobReachesItsCaller_AndTheWorkerGoesOn()
         {
             var worker = new ParallelTaskWorker(1);
@@ -90,6 +110,37 @@ namespace Solo.Renderer.Tests
 
             state.Set("done");
             await done.WaitAsync(TimeSpan.FromSeconds(5));
+        }
+
+        private sealed class Probe
+        {
+            public Probe(string name) => Name = name;
+            public string Name { get; }
+            public Action OnCompare { get; set; }
+            public override bool Equals(object obj)
+            {
+                OnCompare?.Invoke();
+                return obj is Probe other && other.Name == Name;
+            }
+            public override int GetHashCode() => Name.GetHashCode();
+        }
+
+        private sealed class ProbeState : StateHolder<Probe>
+        {
+            public ProbeState(Probe initState) : base(initState)
+            {
+            }
+        }
+
+        [Fact]
+        public async Task ObserveBefore_SeesASetMadeWhileItChecks()
+        {
+            var idle = new Probe("idle");
+            var done = new Probe("done");
+            var state = new ProbeState(idle);
+            idle.OnCompare = () => { idle.OnCompare = null; state.Set(done); };
+
+            await state.ObserveBefore(done).WaitAsync(TimeSpan.FromSeconds(5));
         }
     }
 

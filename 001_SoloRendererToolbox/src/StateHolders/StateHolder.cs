@@ -60,9 +60,11 @@ namespace Solo.Renderer.Toolbox.StateHolders
         /// </summary>
         public async Task ObserveBefore(T state)
         {
-            while (!EqualityComparer<T>.Default.Equals(Get(), state))
+            // The next change is taken before the value is checked, so a Set between the two still
+            // completes the awaited task.
+            for (var next = Observe(); !EqualityComparer<T>.Default.Equals(Get(), state); next = Observe())
             {
-                await Observe().ConfigureAwait(false);
+                await next.ConfigureAwait(false);
             }
         }
     }
