@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using Solo.Renderer.Extensions;
 using Solo.Renderer.Models;
 using Solo.Renderer.Pipelines;
+using Solo.Renderer.Toolbox.Extensions;
 
 namespace Solo.Renderer.Tests
 {
@@ -32,6 +33,23 @@ namespace Solo.Renderer.Tests
 
             Assert.Equal("kept", builder.GetConvertToPdfOptions().DisplayName);
             Assert.Equal("1cm", builder.GetConvertToPdfOptions().Margin.Top);
+        }
+
+        [Fact]
+        public void StreamInputs_AreCopied_SoTheCallersStreamsStayTheirOwn()
+        {
+            var source = new MemoryStream(new byte[] { 3 });
+            var pipeline = new PipelineBuilder().ConcatenateFiles(new[] { source }).GetPipeline();
+            source.Dispose();
+
+            Assert.Contains("[\"Aw==\"]", JsonConvert.SerializeObject(pipeline));
+            Assert.Contains("[\"Aw==\"]", JsonConvert.SerializeObject(pipeline));
+
+            var callerStream = new MemoryStream(new byte[] { 4, 5 });
+            var attachment = new AttachmentFile(Guid.NewGuid(), "a.txt", callerStream);
+            Assert.Equal(new byte[] { 4, 5 }, attachment.FileStream.ReadFully());
+            attachment.Dispose();
+            Assert.True(callerStream.CanRead);
         }
     }
 

@@ -88,10 +88,6 @@ namespace Solo.Renderer.Extensions
         {
             var request = GetRequestMessage(requestUri, HttpMethod.Get, options);
 
-            // The header is added twice because GetRequestMessage already adds it, so it is sent
-            // with two values.
-            request.Headers.Add("ApplicationName", options.ApplicationName);
-
             using var response = await self.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, ct);
 
             response.EnsureSuccessStatusCode();

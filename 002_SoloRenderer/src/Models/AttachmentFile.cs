@@ -56,9 +56,7 @@ public sealed class AttachmentFile : IDisposable, IAsyncDisposable
         Id = id;
         FileName = fileName;
         Content = fileStream.ReadFully();
-        // Keeps the caller's stream, now read to its end, so FileSize works but reading it again
-        // yields nothing.
-        FileStream = fileStream;
+        FileStream = new MemoryStream(Content);
     }
 
     [JsonConstructor]

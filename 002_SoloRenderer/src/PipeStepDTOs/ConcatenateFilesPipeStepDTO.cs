@@ -16,9 +16,8 @@ namespace Solo.Renderer.PipeStepDTOs
         
         public ConcatenateFilesPipeStepDTO(IEnumerable<Stream> files)
         {
-            // Deferred: the streams are read only when Files is enumerated, typically at
-            // serialization, so they must stay open until then.
-            Files = files.Select(x => x.ReadFully());
+            // Read at once, so the caller may dispose the streams and Files may be enumerated again.
+            Files = files.Select(x => x.ReadFully()).ToList();
         }
     }
 }
