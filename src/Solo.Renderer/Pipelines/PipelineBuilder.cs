@@ -125,8 +125,7 @@ namespace Solo.Renderer.Pipelines
         }
 
         /// <summary>
-        /// The streams are read lazily, so they must not be disposed before the pipeline is
-        /// serialized.
+        /// The streams are read here, so the caller may dispose them once this returns.
         /// </summary>
         public PipelineBuilder ConcatenateFiles(IEnumerable<Stream> files)
         {
