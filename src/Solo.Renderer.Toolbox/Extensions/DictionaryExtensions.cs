@@ -34,7 +34,7 @@ namespace Solo.Renderer.Toolbox.Extensions
                 return null;
             }
             // Unlike GetDateTime, a malformed value gives null rather than throwing.
-            return Guid.TryParse(value, out var guidValue) ? guidValue : (Guid?)null;
+            return Guid.TryParse(value, out var guidValue) ? guidValue : null;
         }
 
         private static string? GetParameterValue(this IDictionary<string, string> self, string key)
